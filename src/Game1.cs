@@ -118,7 +118,7 @@ namespace DSYS
             // Mauscursor sichtbar machen
             IsMouseVisible = true;
 
-            highscoreFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\DSYS\highscore.txt";
+            highscoreFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "DSYS", "highscore.txt");
             System.IO.Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "DSYS"));
 
             ReadHighscore();
