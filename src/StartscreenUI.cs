@@ -21,7 +21,7 @@ namespace DSYS
             Text madeBy = new Text();
             // Text centres on its position, so offsetting by half the measured size pins the
             // credit's right and bottom edges to the screen corner.
-            madeBy.Initalize(boldFont, madeByString, new Vector2(viewPortWidth - font.MeasureString(madeByString).X / 2, viewPortHeight - font.MeasureString(madeByString).Y / 2));
+            madeBy.Initalize(boldFont, madeByString, new Vector2(viewPortWidth - boldFont.MeasureString(madeByString).X / 2, viewPortHeight - boldFont.MeasureString(madeByString).Y / 2));
             texts.Add(madeBy);
 
             Button start = new Button();
