@@ -1,0 +1,178 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+// One game window at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DSYS.Tests
+{
+    /// <summary>
+    /// The real game, stepped by the tests. It keeps the last GameTime and the pixels of the frame it drew
+    /// last. HOME points at a new folder that holds a Documents folder, so the high score never touches the
+    /// real home.
+    /// </summary>
+    class TestGame : Game1
+    {
+        public readonly string Home;
+        public GameTime Time;
+        public Color[] Pixels = new Color[800 * 480];
+        public int Drawn;
+
+        public TestGame()
+        {
+            Home = Directory.CreateTempSubdirectory().FullName;
+            Directory.CreateDirectory(Path.Combine(Home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Home);
+        }
+
+        public string HighscoreFile => Path.Combine(Home, "Documents", "DSYS", "highscore.txt");
+
+        protected override void Update(GameTime gameTime)
+        {
+            // Away from the buttons and from the player in the middle, where the player's direction has no length.
+            if (Time == null)
+                Mouse.SetPosition(0, 0);
+            Time = gameTime;
+            base.Update(gameTime);
+        }
+
+        protected override void Draw(GameTime gameTime)
+        {
+            base.Draw(gameTime);
+            GraphicsDevice.GetBackBufferData(Pixels);
+            Drawn++;
+        }
+
+        public void Fire() => FireBullet(Time);
+
+        /// <summary>
+        /// Runs n frames as Game.Run does: the platform reads the waiting SDL events (keys), then the game ticks.
+        /// Run itself is not used: a second Run in one process crashes inside SDL's X11 code.
+        /// </summary>
+        public Color[] Frames(int n)
+        {
+            var platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
+            for (int i = 0; i < n; i++)
+            {
+                platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
+                RunOneFrame();
+            }
+            return (Color[])Pixels.Clone();
+        }
+
+        public T Load<T>(string name) => Content.Load<T>(name);
+
+        /// <summary>The colour of a (single-colour) placeholder texture.</summary>
+        public Color Tint(string texture)
+        {
+            var c = new Color[1];
+            Load<Texture2D>(texture).GetData(0, new Rectangle(0, 0, 1, 1), c, 0, 1);
+            return c[0];
+        }
+
+        public Point? Find(Color c) => Find(p => p == c);
+
+        public Point? Find(Func<Color, bool> match)
+        {
+            int i = Array.FindIndex(Pixels, c => match(c));
+            return i < 0 ? null : new Point(i % 800, i / 800);
+        }
+
+        /// <summary>The top-left pixel of the first enemy drawn, in reading order.</summary>
+        public Point? Enemy() => Find(IsEnemy);
+
+        Color[] enemyColours;
+
+        bool IsEnemy(Color c) => (enemyColours ??= Enumerable.Range(0, 5).Select(i => Tint("Enemy" + i)).ToArray()).Contains(c);
+
+        /// <summary>Steps until the next wave shows its first enemy.</summary>
+        public Point WaitForWave()
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                RunOneFrame();
+                if (Enemy() is Point p)
+                    return p;
+            }
+            throw new Exception("no wave began");
+        }
+
+        /// <summary>Kills each enemy with a resting player bullet on it; returns how many it took.</summary>
+        public int KillWave()
+        {
+            int kills = 0;
+            for (; kills < 10 && Enemy() is Point p; kills++)
+            {
+                AddBullet(p.ToVector2(), Vector2.Zero, true);
+                Frames(2);
+            }
+            return kills;
+        }
+
+        /// <summary>An enemy's bullet on the player in the middle ends the run.</summary>
+        public Color[] Die()
+        {
+            AddBullet(new Vector2(400, 240), Vector2.Zero, false);
+            return Frames(2);
+        }
+
+        /// <summary>Points the mouse so that the player's shots pass clear of every enemy on screen.</summary>
+        public void AimAway()
+        {
+            var enemies = Enumerable.Range(0, 800 * 480).Where(i => IsEnemy(Pixels[i]))
+                .Select(i => new Vector2(i % 800, i / 800)).ToList();
+            foreach (var target in new[] { new Vector2(799, 240), new Vector2(0, 240), new Vector2(400, 0), new Vector2(400, 479),
+                                           new Vector2(799, 0), new Vector2(0, 479), new Vector2(0, 0), new Vector2(799, 479) })
+            {
+                var d = Vector2.Normalize(target - new Vector2(400, 240));
+                if (enemies.All(e => Vector2.Dot(e - new Vector2(400, 240), d) < -20 || Math.Abs(Cross(e - new Vector2(400, 240), d)) > 30))
+                {
+                    Mouse.SetPosition((int)target.X, (int)target.Y);
+                    Frames(1);
+                    return;
+                }
+            }
+            throw new Exception("no clear line");
+        }
+
+        static float Cross(Vector2 a, Vector2 b) => a.X * b.Y - a.Y * b.X;
+
+        /// <summary>Text: light and grey, unlike the sprites and bullets.</summary>
+        public static bool Lit(Color c) => Math.Min(c.R, Math.Min(c.G, c.B)) > 120 && Math.Max(c.R, Math.Max(c.G, c.B)) - Math.Min(c.R, Math.Min(c.G, c.B)) < 60;
+
+
+        /// <summary>Left and right column of the light (text) pixels in r that are not lit in except.</summary>
+        public static (int Left, int Right) Span(Color[] px, Rectangle r, Color[] except = null)
+        {
+            int left = int.MaxValue, right = -1;
+            for (int y = r.Top; y < r.Bottom; y++)
+                for (int x = r.Left; x < r.Right; x++)
+                    if (Lit(px[y * 800 + x]) && (except == null || !Lit(except[y * 800 + x])))
+                    {
+                        left = Math.Min(left, x);
+                        right = Math.Max(right, x);
+                    }
+            return (left, right);
+        }
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern int SDL_PushEvent(byte[] sdlEvent);
+
+        /// <summary>Hands a key press or release (an SDL keycode) to the game's own event loop, as a keyboard does.</summary>
+        public static void Key(int keycode, bool down)
+        {
+            var e = new byte[56];
+            BitConverter.GetBytes(down ? 0x300 : 0x301).CopyTo(e, 0);
+            e[12] = (byte)(down ? 1 : 0);
+            BitConverter.GetBytes(keycode).CopyTo(e, 20);
+            SDL_PushEvent(e);
+        }
+    }
+}
