@@ -13,15 +13,12 @@ namespace DSYS.Tests
     {
         static readonly Color[] Backgrounds = { new Color(17, 56, 89), new Color(21, 22, 89), new Color(89, 47, 26) };
 
-        static MouseState Mouse(int x, int y, bool down) =>
-            new MouseState(x, y, 0, down ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
-
         /// <summary>Sets up a screen the way Game1.LoadContent does.</summary>
         static T Screen<T>(TestGame g) where T : UI, new()
         {
             var ui = new T();
-            ui.Initalize(g.Load<Texture2D>("ButtonDefault"), g.Load<Texture2D>("ButtonHover"), g.Load<Texture2D>("ButtonPressed"), 800, 480,
-                g.Load<SpriteFont>("RalewayRegular"), g.Load<SpriteFont>("RalewayBold"), g.Load<SpriteFont>("Righteous"), 0, 0);
+            ui.Initalize(g.Content.Load<Texture2D>("ButtonDefault"), g.Content.Load<Texture2D>("ButtonHover"), g.Content.Load<Texture2D>("ButtonPressed"), 800, 480,
+                g.Content.Load<SpriteFont>("RalewayRegular"), g.Content.Load<SpriteFont>("RalewayBold"), g.Content.Load<SpriteFont>("Righteous"), 0, 0);
             return ui;
         }
 
@@ -42,7 +39,7 @@ namespace DSYS.Tests
             Assert.Equal(g.Tint("ButtonDefault"), px[310 * 800 + 330]);
             Assert.InRange(Width(TestGame.Span(px, TitleArea)), 340, 351);
             // The credit ends at the bottom-right corner, measured with the bold font that draws it.
-            float credit = g.Load<SpriteFont>("RalewayBold").MeasureString("Made by Bratavan Ralletro").X;
+            float credit = g.Content.Load<SpriteFont>("RalewayBold").MeasureString("Made by Bratavan Ralletro").X;
             var span = TestGame.Span(px, new Rectangle(400, 455, 400, 25));
             Assert.InRange(span.Left, 800 - credit, 800 - credit + 4);
             Assert.InRange(span.Right, 795, 799);
@@ -54,9 +51,9 @@ namespace DSYS.Tests
             using var g = new TestGame();
             g.Frames(1);
             var start = Screen<StartscreenUI>(g);
-            start.Update(Mouse(400, 330, true), g);
+            start.Update(TestGame.MouseAt(400, 330, true), g);
             Assert.InRange(Width(TestGame.Span(g.Frames(1), TitleArea)), 340, 351);
-            start.Update(Mouse(400, 330, false), g);
+            start.Update(TestGame.MouseAt(400, 330, false), g);
             var px = g.Frames(1);
 
             Assert.Equal(g.Tint("Player"), px[240 * 800 + 400]);
@@ -69,14 +66,13 @@ namespace DSYS.Tests
         public void Job03_PlayerTurnsToFaceMouse()
         {
             using var g = new TestGame();
-            g.Frames(1);
-            g.Restart();
-            Microsoft.Xna.Framework.Input.Mouse.SetPosition(600, 240);
+            g.StartRun();
+            Mouse.SetPosition(600, 240);
             var px = g.Frames(1);
             Assert.Equal(g.Tint("Player"), px[254 * 800 + 414]);
 
             // At 45 degrees the square's corner turns away from there, and its tip reaches further right.
-            Microsoft.Xna.Framework.Input.Mouse.SetPosition(600, 440);
+            Mouse.SetPosition(600, 440);
             px = g.Frames(1);
             Assert.NotEqual(g.Tint("Player"), px[254 * 800 + 414]);
             Assert.Equal(g.Tint("Player"), px[240 * 800 + 419]);
@@ -86,9 +82,8 @@ namespace DSYS.Tests
         public void Job04_KeysMovePlayerDiagonalsSlowerAndKeepItInWindow()
         {
             using var g = new TestGame();
-            g.Frames(1);
-            g.Restart();
-            Microsoft.Xna.Framework.Input.Mouse.SetPosition(799, 465);
+            g.StartRun();
+            Mouse.SetPosition(799, 465);
             // Pixels moved per update, between two frames that both saw the keys held.
             Vector2 Speed()
             {
@@ -108,13 +103,12 @@ namespace DSYS.Tests
         public void Job05_SalvoHasOneMoreBulletForEachWaveAfterTheFirst()
         {
             using var g = new TestGame();
-            g.Frames(1);
-            g.Restart();
+            g.StartRun();
             g.WaitForWave();
             g.KillWave();
             g.WaitForWave();
             g.KillWave();
-            Microsoft.Xna.Framework.Input.Mouse.SetPosition(700, 240);
+            Mouse.SetPosition(700, 240);
             g.Frames(1);
             g.Fire();
             // The later bullets come from a background task, 100 ms apart: wait for the second, then see no third.
@@ -128,8 +122,7 @@ namespace DSYS.Tests
         public void Job06_WavesFollowPausesWithMoreEnemiesAndTheirOwnColour()
         {
             using var g = new TestGame();
-            g.Frames(1);
-            g.Restart();
+            g.StartRun();
             for (int wave = 1; wave <= 2; wave++)
             {
                 var pause = g.Time.TotalGameTime;
@@ -144,8 +137,7 @@ namespace DSYS.Tests
         public void Job07_BulletFromBehindKillsForHalfAsManyPointsMore()
         {
             using var g = new TestGame();
-            g.Frames(1);
-            g.Restart();
+            g.StartRun();
             var enemy = g.WaitForWave();
             g.AimAway();
             g.Fire();
@@ -156,7 +148,7 @@ namespace DSYS.Tests
                 g.Frames(1);
             Assert.Null(g.Enemy());
 
-            float word = g.Load<SpriteFont>("RalewaySmall").MeasureString("FROM BEHIND").X;
+            float word = g.Content.Load<SpriteFont>("RalewaySmall").MeasureString("FROM BEHIND").X;
             Assert.InRange(Width(TestGame.Span(g.Frames(0), Window, g.Frames(25))), word - 6, word);
             g.Die();
             Assert.Equal("165", File.ReadAllText(g.HighscoreFile).Trim());
@@ -168,14 +160,13 @@ namespace DSYS.Tests
         public void Job08_BulletEndsRunAndEndScreenSaysWhose(bool own, string headline)
         {
             using var g = new TestGame();
-            g.Frames(1);
-            g.Restart();
+            g.StartRun();
             // An enemy's bullet resting on the player, or the player's own that leaves right and comes back from the left.
             g.AddBullet(new Vector2(400, 240), own ? Vector2.UnitX : Vector2.Zero, own);
             for (int i = 0; i < 200 && g.Pixels[390 * 800 + 330] != g.Tint("ButtonDefault"); i++)
                 g.Frames(1);
 
-            float width = g.Load<SpriteFont>("Righteous").MeasureString(headline).X;
+            float width = g.Content.Load<SpriteFont>("Righteous").MeasureString(headline).X;
             Assert.InRange(Width(TestGame.Span(g.Pixels, new Rectangle(0, 170, 800, 60))), width - 8, width);
         }
 
@@ -183,21 +174,20 @@ namespace DSYS.Tests
         public void Job09_RestartButtonBeginsNewRunFromScoreAndWaveZero()
         {
             using var g = new TestGame();
-            g.Frames(1);
-            g.Restart();
+            g.StartRun();
             g.WaitForWave();
             g.AimAway();
             g.Fire();
             g.KillWave();
             g.Die();
             var end = Screen<EndscreenUI>(g);
-            end.Update(Mouse(400, 370, true), g, 0, 0, false);
-            end.Update(Mouse(400, 370, false), g, 0, 0, false);
+            end.Update(TestGame.MouseAt(400, 370, true), g, 0, 0, false);
+            end.Update(TestGame.MouseAt(400, 370, false), g, 0, 0, false);
             var px = g.Frames(1);
 
             Assert.Equal(Backgrounds[0], px[479 * 800 + 799]);
             Assert.Equal(g.Tint("Player"), px[240 * 800 + 400]);
-            var font = g.Load<SpriteFont>("RalewayRegular");
+            var font = g.Content.Load<SpriteFont>("RalewayRegular");
             Assert.InRange(Width(TestGame.Span(px, new Rectangle(560, 38, 120, 22))), font.MeasureString("0").X - 6, font.MeasureString("0").X);
             Assert.InRange(Width(TestGame.Span(px, new Rectangle(120, 38, 120, 22))), font.MeasureString("110").X - 6, font.MeasureString("110").X);
         }

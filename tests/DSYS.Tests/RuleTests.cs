@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace DSYS.Tests
@@ -16,8 +15,7 @@ namespace DSYS.Tests
         {
             var button = new Button();
             button.Initalize(new Vector2(400, 300), null, null, null, "OK", null);
-            bool Click(int x, bool down) => button.Update(new MouseState(x, 300, 0, down ? ButtonState.Pressed : ButtonState.Released,
-                ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            bool Click(int x, bool down) => button.Update(TestGame.MouseAt(x, 300, down));
 
             Assert.False(Click(400, false));
             Assert.False(Click(400, true));
@@ -35,9 +33,9 @@ namespace DSYS.Tests
             using var g = new TestGame();
             g.Frames(1);
             var player = new Bullet();
-            player.Initialize(g.Load<Texture2D>("Bullet"), new Vector2(795, 100), Vector2.UnitX, true, 480, 800, 0);
+            player.Initialize(g.Content.Load<Texture2D>("Bullet"), new Vector2(795, 100), Vector2.UnitX, true, 480, 800, 0);
             var enemy = new Bullet();
-            enemy.Initialize(g.Load<Texture2D>("Bullet"), new Vector2(795, 100), Vector2.UnitX, false, 480, 800, 0);
+            enemy.Initialize(g.Content.Load<Texture2D>("Bullet"), new Vector2(795, 100), Vector2.UnitX, false, 480, 800, 0);
             for (int i = 0; i < 3; i++)
             {
                 player.Update(g.Time);
@@ -60,7 +58,7 @@ namespace DSYS.Tests
         {
             using var g = new TestGame();
             g.Frames(1);
-            var textures = Enumerable.Range(0, 5).Select(i => g.Load<Texture2D>("Enemy" + i)).ToArray();
+            var textures = Enumerable.Range(0, 5).Select(i => g.Content.Load<Texture2D>("Enemy" + i)).ToArray();
             using var batch = new SpriteBatch(g.GraphicsDevice);
             using var target = new RenderTarget2D(g.GraphicsDevice, 100, 100);
             var px = new Color[100 * 100];
@@ -83,10 +81,9 @@ namespace DSYS.Tests
         public void EnemyFiresAtPlayerOnceItsIntervalIsOver()
         {
             using var g = new TestGame();
-            g.Frames(1);
-            g.Restart();
+            g.StartRun();
             var enemy = new Enemy();
-            enemy.Initialize(new[] { g.Load<Texture2D>("Enemy0") }, new Vector2(700, 50), g.Time, new Random(), 10);
+            enemy.Initialize(new[] { g.Content.Load<Texture2D>("Enemy0") }, new Vector2(700, 50), g.Time, new Random(), 10);
             Assert.InRange(enemy.bulletSpawnTime.TotalSeconds, 1.5, 5);
 
             var due = g.Time.TotalGameTime + enemy.bulletSpawnTime;
@@ -102,14 +99,13 @@ namespace DSYS.Tests
         public void KillsInOneSalvoRaiseMultiplierAndPopupWord()
         {
             using var g = new TestGame();
-            g.Frames(1);
-            g.Restart();
+            g.StartRun();
             g.WaitForWave();
             g.KillWave();
             g.WaitForWave();
             g.AimAway();
             g.Fire();
-            var font = g.Load<SpriteFont>("RalewaySmall");
+            var font = g.Content.Load<SpriteFont>("RalewaySmall");
             foreach (var word in new[] { "SHOT", "DOUBLE" })
             {
                 g.AddBullet(g.Enemy().Value.ToVector2(), Vector2.Zero, true);

@@ -52,6 +52,16 @@ namespace DSYS.Tests
 
         public void Fire() => FireBullet(Time);
 
+        /// <summary>A first frame on the start screen, then a run begun as the OK button begins it.</summary>
+        public void StartRun()
+        {
+            Frames(1);
+            Restart();
+        }
+
+        public static MouseState MouseAt(int x, int y, bool down) =>
+            new MouseState(x, y, 0, down ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+
         /// <summary>
         /// Runs n frames as Game.Run does: the platform reads the waiting SDL events (keys), then the game ticks.
         /// Run itself is not used: a second Run in one process crashes inside SDL's X11 code.
@@ -67,17 +77,13 @@ namespace DSYS.Tests
             return (Color[])Pixels.Clone();
         }
 
-        public T Load<T>(string name) => Content.Load<T>(name);
-
         /// <summary>The colour of a (single-colour) placeholder texture.</summary>
         public Color Tint(string texture)
         {
             var c = new Color[1];
-            Load<Texture2D>(texture).GetData(0, new Rectangle(0, 0, 1, 1), c, 0, 1);
+            Content.Load<Texture2D>(texture).GetData(0, new Rectangle(0, 0, 1, 1), c, 0, 1);
             return c[0];
         }
-
-        public Point? Find(Color c) => Find(p => p == c);
 
         public Point? Find(Func<Color, bool> match)
         {
@@ -145,7 +151,7 @@ namespace DSYS.Tests
         static float Cross(Vector2 a, Vector2 b) => a.X * b.Y - a.Y * b.X;
 
         /// <summary>Text: light and grey, unlike the sprites and bullets.</summary>
-        public static bool Lit(Color c) => Math.Min(c.R, Math.Min(c.G, c.B)) > 120 && Math.Max(c.R, Math.Max(c.G, c.B)) - Math.Min(c.R, Math.Min(c.G, c.B)) < 60;
+        static bool Lit(Color c) => Math.Min(c.R, Math.Min(c.G, c.B)) > 120 && Math.Max(c.R, Math.Max(c.G, c.B)) - Math.Min(c.R, Math.Min(c.G, c.B)) < 60;
 
 
         /// <summary>Left and right column of the light (text) pixels in r that are not lit in except.</summary>
