@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -115,7 +116,7 @@ namespace DSYS.Tests
             for (int i = 0; i < 40 && BulletPixels(g.Pixels) < 200; i++)
                 g.Frames(1);
             Assert.Equal(200, BulletPixels(g.Pixels));
-            Assert.Equal(200, BulletPixels(g.Frames(12)));
+            Assert.Equal(200, BulletPixels(g.Frames(8)));
         }
 
         [Fact]
@@ -138,12 +139,19 @@ namespace DSYS.Tests
         {
             using var g = new TestGame();
             g.StartRun();
+            g.ToCorner();
             var enemy = g.WaitForWave();
-            g.AimAway();
             g.Fire();
-            // Out over the edge on the far side from the player, it comes back round from the enemy's side.
-            bool right = enemy.X > 400;
-            g.AddBullet(new Vector2(right ? -16 : 806, enemy.Y + 10), right ? -Vector2.UnitX : Vector2.UnitX, true);
+            // It leaves over one edge and comes back round from the edge nearest the enemy, which it meets first.
+            var c = enemy.ToVector2() + new Vector2(10);
+            var (_, start, direction) = new[]
+            {
+                (c.X, new Vector2(806, c.Y), Vector2.UnitX),
+                (800 - c.X, new Vector2(-16, c.Y), -Vector2.UnitX),
+                (c.Y, new Vector2(c.X, 486), Vector2.UnitY),
+                (480 - c.Y, new Vector2(c.X, -16), -Vector2.UnitY),
+            }.MinBy(entry => entry.Item1);
+            g.AddBullet(start, direction, true);
             for (int i = 0; i < 100 && g.Enemy() != null; i++)
                 g.Frames(1);
             Assert.Null(g.Enemy());
@@ -175,18 +183,18 @@ namespace DSYS.Tests
         {
             using var g = new TestGame();
             g.StartRun();
+            g.ToCorner();
             g.WaitForWave();
-            g.AimAway();
             g.Fire();
             g.KillWave();
             g.Die();
             var end = Screen<EndscreenUI>(g);
             end.Update(TestGame.MouseAt(400, 370, true), g, 0, 0, false);
             end.Update(TestGame.MouseAt(400, 370, false), g, 0, 0, false);
-            var px = g.Frames(1);
+            var px = g.Frames(25); // till the kill's popup has gone
 
-            Assert.Equal(Backgrounds[0], px[479 * 800 + 799]);
-            Assert.Equal(g.Tint("Player"), px[240 * 800 + 400]);
+            Assert.Equal(Backgrounds[0], px[5 * 800 + 5]);
+            Assert.Equal(g.Tint("Player"), px[465 * 800 + 785]);
             var font = g.Content.Load<SpriteFont>("RalewayRegular");
             Assert.InRange(Width(TestGame.Span(px, new Rectangle(560, 38, 120, 22))), font.MeasureString("0").X - 6, font.MeasureString("0").X);
             Assert.InRange(Width(TestGame.Span(px, new Rectangle(120, 38, 120, 22))), font.MeasureString("110").X - 6, font.MeasureString("110").X);

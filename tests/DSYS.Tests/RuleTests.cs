@@ -100,10 +100,10 @@ namespace DSYS.Tests
         {
             using var g = new TestGame();
             g.StartRun();
+            g.ToCorner();
             g.WaitForWave();
             g.KillWave();
             g.WaitForWave();
-            g.AimAway();
             g.Fire();
             var font = g.Content.Load<SpriteFont>("RalewaySmall");
             foreach (var word in new[] { "SHOT", "DOUBLE" })

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -24,6 +25,10 @@ namespace DSYS.Tests
         public GameTime Time;
         public Color[] Pixels = new Color[800 * 480];
         public int Drawn;
+        public Vector2 Player = new Vector2(400, 240);
+
+        // The test runner keeps the thread pool busy; the game's salvo task must not wait for a new thread.
+        static TestGame() => ThreadPool.SetMinThreads(8, 8);
 
         public TestGame()
         {
@@ -69,9 +74,10 @@ namespace DSYS.Tests
         public Color[] Frames(int n)
         {
             var platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
+            var readEvents = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
             for (int i = 0; i < n; i++)
             {
-                platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
+                readEvents.Invoke(platform, null);
                 RunOneFrame();
             }
             return (Color[])Pixels.Clone();
@@ -85,14 +91,12 @@ namespace DSYS.Tests
             return c[0];
         }
 
-        public Point? Find(Func<Color, bool> match)
+        /// <summary>The top-left pixel of the first enemy drawn, in reading order.</summary>
+        public Point? Enemy()
         {
-            int i = Array.FindIndex(Pixels, c => match(c));
+            int i = Array.FindIndex(Pixels, IsEnemy);
             return i < 0 ? null : new Point(i % 800, i / 800);
         }
-
-        /// <summary>The top-left pixel of the first enemy drawn, in reading order.</summary>
-        public Point? Enemy() => Find(IsEnemy);
 
         Color[] enemyColours;
 
@@ -103,7 +107,7 @@ namespace DSYS.Tests
         {
             for (int i = 0; i < 200; i++)
             {
-                RunOneFrame();
+                Frames(1);
                 if (Enemy() is Point p)
                     return p;
             }
@@ -122,37 +126,31 @@ namespace DSYS.Tests
             return kills;
         }
 
-        /// <summary>An enemy's bullet on the player in the middle ends the run.</summary>
-        public Color[] Die()
+        /// <summary>An enemy's bullet on the player ends the run.</summary>
+        public void Die()
         {
-            AddBullet(new Vector2(400, 240), Vector2.Zero, false);
-            return Frames(2);
+            AddBullet(Player, Vector2.Zero, false);
+            Frames(2);
         }
 
-        /// <summary>Points the mouse so that the player's shots pass clear of every enemy on screen.</summary>
-        public void AimAway()
+        /// <summary>
+        /// Moves the player into the bottom-right corner, where no enemy can be, and aims along the bottom edge:
+        /// a salvo from there meets no enemy before it comes back round onto the player.
+        /// </summary>
+        public void ToCorner()
         {
-            var enemies = Enumerable.Range(0, 800 * 480).Where(i => IsEnemy(Pixels[i]))
-                .Select(i => new Vector2(i % 800, i / 800)).ToList();
-            foreach (var target in new[] { new Vector2(799, 240), new Vector2(0, 240), new Vector2(400, 0), new Vector2(400, 479),
-                                           new Vector2(799, 0), new Vector2(0, 479), new Vector2(0, 0), new Vector2(799, 479) })
-            {
-                var d = Vector2.Normalize(target - new Vector2(400, 240));
-                if (enemies.All(e => Vector2.Dot(e - new Vector2(400, 240), d) < -20 || Math.Abs(Cross(e - new Vector2(400, 240), d)) > 30))
-                {
-                    Mouse.SetPosition((int)target.X, (int)target.Y);
-                    Frames(1);
-                    return;
-                }
-            }
-            throw new Exception("no clear line");
+            Key('d', true);
+            Key('s', true);
+            Frames(80);
+            Key('d', false);
+            Key('s', false);
+            Mouse.SetPosition(799, 465);
+            Frames(1);
+            Player = new Vector2(785, 465);
         }
-
-        static float Cross(Vector2 a, Vector2 b) => a.X * b.Y - a.Y * b.X;
 
         /// <summary>Text: light and grey, unlike the sprites and bullets.</summary>
         static bool Lit(Color c) => Math.Min(c.R, Math.Min(c.G, c.B)) > 120 && Math.Max(c.R, Math.Max(c.G, c.B)) - Math.Min(c.R, Math.Min(c.G, c.B)) < 60;
-
 
         /// <summary>Left and right column of the light (text) pixels in r that are not lit in except.</summary>
         public static (int Left, int Right) Span(Color[] px, Rectangle r, Color[] except = null)
