@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static DSYS.Tests.TestGame;
 
 namespace DSYS.Tests
 {
@@ -24,10 +25,7 @@ namespace DSYS.Tests
         }
 
         static readonly Color PlayerBullet = new Color(242, 218, 172);
-        static readonly Rectangle Window = new Rectangle(0, 0, 800, 480);
         static readonly Rectangle TitleArea = new Rectangle(0, 90, 800, 160);
-
-        static int Width((int Left, int Right) span) => span.Right - span.Left + 1;
 
         [Fact]
         public void Job01_StartShowsStartScreen()
@@ -35,7 +33,7 @@ namespace DSYS.Tests
             using var g = new TestGame();
             var px = g.Frames(2);
 
-            Assert.Equal(g.GraphicsDevice.Viewport.Bounds, new Rectangle(0, 0, 800, 480));
+            Assert.Equal(Window, g.GraphicsDevice.Viewport.Bounds);
             Assert.Equal(Backgrounds[0], px[5 * 800 + 5]);
             Assert.Equal(g.Tint("ButtonDefault"), px[310 * 800 + 330]);
             Assert.InRange(Width(TestGame.Span(px, TitleArea)), 340, 351);

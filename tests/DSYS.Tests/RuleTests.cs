@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
+using static DSYS.Tests.TestGame;
 
 namespace DSYS.Tests
 {
@@ -110,8 +111,7 @@ namespace DSYS.Tests
             {
                 g.AddBullet(g.Enemy().Value.ToVector2(), Vector2.Zero, true);
                 var kill = g.Frames(2);
-                var span = TestGame.Span(kill, new Rectangle(0, 0, 800, 480), g.Frames(25));
-                Assert.InRange(span.Right - span.Left + 1, font.MeasureString(word).X - 6, font.MeasureString(word).X);
+                Assert.InRange(Width(Span(kill, Window, g.Frames(25))), font.MeasureString(word).X - 6, font.MeasureString(word).X);
             }
             // 110 points a kill (10 for the hit, 100 for the kill), × 1.0 and then × 1.1 within the salvo.
             g.Die();
