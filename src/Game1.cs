@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
@@ -49,6 +48,7 @@ namespace DSYS
         // Anything Projectile
         Texture2D bulletTexture;
         List<Bullet> bullets;
+        List<TimeSpan> salvoBulletTimes;
 
         // Spielstand
         int score;
@@ -136,6 +136,7 @@ namespace DSYS
 
             // Projektile
             bullets = new List<Bullet>();
+            salvoBulletTimes = new List<TimeSpan>();
             bulletSpawnTime = TimeSpan.FromSeconds(1);
             previousBulletSpawnTime = TimeSpan.Zero;
 
@@ -300,6 +301,15 @@ namespace DSYS
                 salve++;
                 FireBullet(gameTime);
             }
+            // Die weiteren Schuesse der Salven abfeuern, sobald ihre Zeit gekommen ist
+            for (int i = salvoBulletTimes.Count - 1; i >= 0; i--)
+            {
+                if (gameTime.TotalGameTime >= salvoBulletTimes[i])
+                {
+                    salvoBulletTimes.RemoveAt(i);
+                    AddBullet(player.Position, playerDirection, true);
+                }
+            }
             bool left   = currentKeyboardState.IsKeyDown(Keys.A) || currentGamePadState.DPad.Left == ButtonState.Pressed;
             bool right  = currentKeyboardState.IsKeyDown(Keys.D) || currentGamePadState.DPad.Right == ButtonState.Pressed;
             bool up     = currentKeyboardState.IsKeyDown(Keys.W) || currentGamePadState.DPad.Up == ButtonState.Pressed;
@@ -430,6 +440,7 @@ namespace DSYS
                 // Gegner löschen
                 enemies = new List<Enemy>();
                 bullets = new List<Bullet>();
+                salvoBulletTimes.Clear();
                 WriteHighscore();
                 endScreen = true;
 
@@ -461,15 +472,11 @@ namespace DSYS
             // Adds the first projectile of the salve
             AddBullet(player.Position, playerDirection, true);
             
-            Task.Run(() =>
+            // One additional bullet for every wave after the first, 100 ms apart, added by UpdatePlayer on the game thread
+            for (int i = 0; i < wave-1; i++)
             {
-                // One additional bullet for every wave after the first
-                for (int i = 0; i < wave-1; i++)
-                {
-                    System.Threading.Thread.Sleep(100);
-                    AddBullet(player.Position, playerDirection, true);
-                }
-            });
+                salvoBulletTimes.Add(gameTime.TotalGameTime + TimeSpan.FromMilliseconds(100 * (i + 1)));
+            }
 
             // Erhoeht die Salve
             salve++;

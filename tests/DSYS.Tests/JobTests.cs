@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -110,7 +111,10 @@ namespace DSYS.Tests
             Mouse.SetPosition(700, 240);
             g.Frames(1);
             g.Fire();
-            // The later bullets come from a background task, 100 ms apart: wait for the second, then see no third.
+            // The later bullets come with the game's own updates, 100 ms of game time apart, from no other thread:
+            // none while no frame runs, then the second, and no third.
+            Thread.Sleep(250);
+            Assert.Equal(1, g.BulletCount);
             for (int i = 0; i < 40 && BulletPixels(g.Pixels) < 200; i++)
                 g.Frames(1);
             Assert.Equal(200, BulletPixels(g.Pixels));

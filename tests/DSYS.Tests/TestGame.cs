@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -26,9 +25,6 @@ namespace DSYS.Tests
         public Color[] Pixels = new Color[800 * 480];
         public int Drawn;
         public Vector2 Player = new Vector2(400, 240);
-
-        // The test runner keeps the thread pool busy; the game's salvo task must not wait for a new thread.
-        static TestGame() => ThreadPool.SetMinThreads(8, 8);
 
         public TestGame()
         {
@@ -56,6 +52,9 @@ namespace DSYS.Tests
         }
 
         public void Fire() => FireBullet(Time);
+
+        /// <summary>How many bullets the game holds, drawn or not.</summary>
+        public int BulletCount => ((System.Collections.ICollection)typeof(Game1).GetField("bullets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this)).Count;
 
         /// <summary>A first frame on the start screen, then a run begun as the OK button begins it.</summary>
         public void StartRun()
