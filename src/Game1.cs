@@ -500,6 +500,8 @@ namespace DSYS
         {
             score = 0;
             wave = 0;
+            enemiesKilled = 0;
+            player.Initialize(player.PlayerTexture, GraphicsDevice.Viewport.TitleSafeArea.Center.ToVector2());
             previousBulletSpawnTime = gameTime.TotalGameTime;
             waveEndTime = gameTime.TotalGameTime;
             playerIsAlive = true;

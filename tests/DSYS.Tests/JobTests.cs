@@ -196,7 +196,9 @@ namespace DSYS.Tests
             var px = g.Frames(25); // till the kill's popup has gone
 
             Assert.Equal(Backgrounds[0], px[5 * 800 + 5]);
-            Assert.Equal(g.Tint("Player"), px[465 * 800 + 785]);
+            // The player is back in the middle, not where the last run ended.
+            Assert.Equal(g.Tint("Player"), px[240 * 800 + 400]);
+            Assert.NotEqual(g.Tint("Player"), px[465 * 800 + 785]);
             var font = g.Content.Load<SpriteFont>("RalewayRegular");
             Assert.InRange(Width(TestGame.Span(px, new Rectangle(560, 38, 120, 22))), font.MeasureString("0").X - 6, font.MeasureString("0").X);
             Assert.InRange(Width(TestGame.Span(px, new Rectangle(120, 38, 120, 22))), font.MeasureString("110").X - 6, font.MeasureString("110").X);
