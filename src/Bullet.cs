@@ -51,7 +51,7 @@ namespace DSYS
             
             bool xOutsideLeft   = Position.X < (-Width * Size);
             bool xOutsideRight  = Position.X > (viewPortWidth + Width * Size);
-            bool yOutsideUp     = Position.Y < (-Width * Size);
+            bool yOutsideUp     = Position.Y < (-Height * Size);
             bool yOutsideDown   = Position.Y > (viewPortHeight + Height * Size);
                 
                 

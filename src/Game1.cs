@@ -252,6 +252,7 @@ namespace DSYS
                     if (bullets[i].Active == false)
                     {
                         bullets.Remove(bullets[i]);
+                        i--;
                     }
                 }
                 UpdateCollision(gameTime);
@@ -327,7 +328,7 @@ namespace DSYS
 
             // Verhindern, dass der Spieler außerhalb des Spielbereichs fliegt
             player.Position.X = MathHelper.Clamp(player.Position.X, player.Width*player.Size * 0.5f, GraphicsDevice.Viewport.Width - player.Width*player.Size * 0.5f);
-            player.Position.Y = MathHelper.Clamp(player.Position.Y, player.Width*player.Size * 0.5f, GraphicsDevice.Viewport.Height - player.Height*player.Size * 0.5f);
+            player.Position.Y = MathHelper.Clamp(player.Position.Y, player.Height*player.Size * 0.5f, GraphicsDevice.Viewport.Height - player.Height*player.Size * 0.5f);
         }
 
         private void UpdateEnemies(GameTime gameTime)
@@ -386,7 +387,7 @@ namespace DSYS
                 enemy.enemyRectangle.Y = (int)enemy.Position.Y;
 
                 bullets.ForEach(bullet => {
-                    if (bullet.playerBullet) {
+                    if (bullet.playerBullet && bullet.Active && enemy.Active) {
                         bullet.bulletRectangle = new Rectangle((int)bullet.Position.X, (int)bullet.Position.Y, (int)(bullet.Width * bullet.Size), (int)(bullet.Height*bullet.Size));
                         // enemy gets hit
                         if (bullet.bulletRectangle.Intersects(enemy.enemyRectangle))
