@@ -418,7 +418,7 @@ namespace DSYS
 
                                 } else
                                 {
-                                    popups.Add(new Popup().Initalize(ralewaySmall, new Vector2(enemy.Position.X +enemy.Width*enemy.Size/2, enemy.Position.Y +enemy.Height*enemy.Size /2), killsMultiplier));
+                                    popups.Add(new Popup().Initalize(ralewaySmall, new Vector2(enemy.Position.X +enemy.Width*enemy.Size/2, enemy.Position.Y +enemy.Height*enemy.Size /2), Math.Min(killsMultiplier, 5)));
                                 }
                             }
                             else
