@@ -315,16 +315,16 @@ namespace DSYS
             bool right  = currentKeyboardState.IsKeyDown(Keys.D) || currentGamePadState.DPad.Right == ButtonState.Pressed;
             bool up     = currentKeyboardState.IsKeyDown(Keys.W) || currentGamePadState.DPad.Up == ButtonState.Pressed;
             bool down   = currentKeyboardState.IsKeyDown(Keys.S) || currentGamePadState.DPad.Down == ButtonState.Pressed;
-            bool dirNum = (up && right) || (up && left) || (down && right) || (down && left);
+            bool diagonal = (up && right) || (up && left) || (down && right) || (down && left);
             // Links, rechts, hoch, runter (EIN Baustein)
             if (left)
-                player.Position.X -= dirNum ? playerMoveSpeed * 0.7f: playerMoveSpeed;
+                player.Position.X -= diagonal ? playerMoveSpeed * 0.7f: playerMoveSpeed;
             if (right)
-                player.Position.X += dirNum ? playerMoveSpeed * 0.7f : playerMoveSpeed;
+                player.Position.X += diagonal ? playerMoveSpeed * 0.7f : playerMoveSpeed;
             if (up)
-                player.Position.Y -= dirNum ? playerMoveSpeed * 0.7f : playerMoveSpeed;
+                player.Position.Y -= diagonal ? playerMoveSpeed * 0.7f : playerMoveSpeed;
             if (down)
-                player.Position.Y += dirNum ? playerMoveSpeed * 0.7f : playerMoveSpeed;
+                player.Position.Y += diagonal ? playerMoveSpeed * 0.7f : playerMoveSpeed;
 
             // Verhindern, dass der Spieler außerhalb des Spielbereichs fliegt
             player.Position.X = MathHelper.Clamp(player.Position.X, player.Width*player.Size * 0.5f, GraphicsDevice.Viewport.Width - player.Width*player.Size * 0.5f);
