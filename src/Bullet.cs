@@ -19,7 +19,7 @@ namespace DSYS
         public float Size;
 
         private Vector2 direction;
-        public bool wrapAround;
+        public bool canWrapAround;
 
         public bool playerBullet;
         public Rectangle bulletRectangle;
@@ -29,17 +29,17 @@ namespace DSYS
         int viewPortWidth;
         int viewPortHeight;
 
-        public void Initialize(Texture2D texture, Vector2 position, Vector2 direction, bool wrapAround, int vpHeight, int vpWidth, int salve)
+        public void Initialize(Texture2D texture, Vector2 position, Vector2 direction, bool canWrapAround, int vpHeight, int vpWidth, int salve)
         {
             BulletTexture = texture;
             Position = position;
             this.direction = direction;
-            this.wrapAround = wrapAround;
+            this.canWrapAround = canWrapAround;
             this.viewPortWidth = vpWidth;
             this.viewPortHeight = vpHeight;
             Size = 0.05f;
             Active = true;
-            playerBullet = wrapAround;
+            playerBullet = canWrapAround;
             bulletRectangle = new Rectangle((int)Position.X, (int)Position.Y, (int)(Width * Size), (int)(Height * Size));
 
         }
@@ -57,10 +57,10 @@ namespace DSYS
                 
             if (xOutsideLeft || xOutsideRight || yOutsideUp || yOutsideDown)
             {
-                if (wrapAround)
+                if (canWrapAround)
                 {
                     Position = GetWraparoundPoint();
-                    wrapAround = false; // Do not let the bullet wrap around more than once
+                    canWrapAround = false; // Do not let the bullet wrap around more than once
                 }
                 else
                     Active = false;
@@ -94,7 +94,7 @@ namespace DSYS
         {
             Color drawColor;
             if (playerBullet) {
-                drawColor = wrapAround ? new Color(242, 218, 172) : new Color(242, 191, 39);
+                drawColor = canWrapAround ? new Color(242, 218, 172) : new Color(242, 191, 39);
             } else 
                 drawColor = new Color(207, 115, 217);
             spriteBatch.Draw(BulletTexture, Position, null, drawColor,

@@ -371,7 +371,7 @@ namespace DSYS
                 bullet.bulletRectangle.X = (int)bullet.Position.X;
                 bullet.bulletRectangle.Y = (int)bullet.Position.Y;
                 // player gets hit
-                if (bullet.bulletRectangle.Intersects(player.playerRectangle) && bullet.wrapAround == false)
+                if (bullet.bulletRectangle.Intersects(player.playerRectangle) && bullet.canWrapAround == false)
                 {
                     playerIsAlive = player.takeDamageAndIsAlive(10);
                     if (playerIsAlive == false)
@@ -402,7 +402,7 @@ namespace DSYS
 
                             int points;
                             enemy.LoseHealth(10, 1, out points);
-                            score += (int)(points * currentMultiplier * (bullet.wrapAround ? 1 : 1.5));
+                            score += (int)(points * currentMultiplier * (bullet.canWrapAround ? 1 : 1.5));
                             if (score > highscore)
                             {
                                 highscore = score;
@@ -412,7 +412,7 @@ namespace DSYS
                                 deathSoundInstance.Play();
                                 enemiesKilled++;
                                 killsMultiplier++;
-                                if (bullet.wrapAround == false)
+                                if (bullet.canWrapAround == false)
                                 {
                                     popups.Add(new Popup().Initalize(ralewaySmall, new Vector2(enemy.Position.X +enemy.Width*enemy.Size/2, enemy.Position.Y +enemy.Height*enemy.Size /2), 0));
 

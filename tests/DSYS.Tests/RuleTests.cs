@@ -44,7 +44,7 @@ namespace DSYS.Tests
             }
             Assert.False(enemy.Active);
             Assert.True(player.Active);
-            Assert.False(player.wrapAround);
+            Assert.False(player.canWrapAround);
             Assert.Equal(100, player.Position.Y);
             Assert.InRange(player.Position.X, 0, 10);
 
