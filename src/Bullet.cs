@@ -83,8 +83,7 @@ namespace DSYS
             }
             while (!(x < Width * Size || x > viewPortWidth - Width * Size || y < Height * Size || y > viewPortHeight - Height * Size));
 
-            Vector2 output = new Vector2(x, y);
-            return output;
+            return new Vector2(x, y);
         }
 
         /// <summary>

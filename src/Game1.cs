@@ -485,10 +485,8 @@ namespace DSYS
 
         public void AddBullet(Vector2 position, Vector2 direction, bool playerBullet)
         {
-            Vector2 bulletPosition = position;
-
             Bullet bullet = new Bullet();
-            bullet.Initialize(bulletTexture, bulletPosition, direction, playerBullet, GraphicsDevice.Viewport.Height, GraphicsDevice.Viewport.Width, salve);
+            bullet.Initialize(bulletTexture, position, direction, playerBullet, GraphicsDevice.Viewport.Height, GraphicsDevice.Viewport.Width, salve);
             bullets.Add(bullet);
 
 
