@@ -52,7 +52,7 @@ namespace DSYS
 
             if (Health <= 0)
             {
-                points += (int)(100f * multiplier);
+                points += (int)(Value * multiplier);
                 Active = false;
             }
         }

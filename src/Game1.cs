@@ -535,7 +535,7 @@ namespace DSYS
 
         protected override void Draw(GameTime gameTime)
         {
-            GraphicsDevice.Clear(backgroundColors[wave % 5]);
+            GraphicsDevice.Clear(backgroundColors[wave % backgroundColors.Length]);
 
             spriteBatch.Begin();
 
