@@ -316,7 +316,7 @@ namespace DSYS
             bool up     = currentKeyboardState.IsKeyDown(Keys.W) || currentGamePadState.DPad.Up == ButtonState.Pressed;
             bool down   = currentKeyboardState.IsKeyDown(Keys.S) || currentGamePadState.DPad.Down == ButtonState.Pressed;
             bool diagonal = (up && right) || (up && left) || (down && right) || (down && left);
-            // Links, rechts, hoch, runter (EIN Baustein)
+            // Links, rechts, hoch, runter
             if (left)
                 player.Position.X -= diagonal ? playerMoveSpeed * 0.7f: playerMoveSpeed;
             if (right)
