@@ -158,9 +158,8 @@ namespace DSYS.Tests
                 g.Frames(1);
             Assert.Null(g.Enemy());
 
-            // The popup is centred inside the window, so the window's edge may cut off at most half of it.
             float word = g.Content.Load<SpriteFont>("RalewaySmall").MeasureString("FROM BEHIND").X;
-            Assert.InRange(Width(TestGame.Span(g.Frames(0), Window, g.Frames(25))), word / 2, word);
+            Assert.InRange(Width(TestGame.Span(g.Frames(0), Window, g.Frames(25))), word - 6, word);
             g.Die();
             Assert.Equal("165", File.ReadAllText(g.HighscoreFile).Trim());
         }

@@ -33,6 +33,13 @@ namespace DSYS.Tests
             Environment.SetEnvironmentVariable("HOME", Home);
         }
 
+        protected override void Initialize()
+        {
+            base.Initialize();
+            // The same enemies in every run, none at a window edge that would cut off its popup.
+            typeof(Game1).GetField("random", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, new Random(0));
+        }
+
         public string HighscoreFile => Path.Combine(Home, "Documents", "DSYS", "highscore.txt");
 
         protected override void Update(GameTime gameTime)
