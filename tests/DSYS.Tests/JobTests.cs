@@ -34,7 +34,7 @@ namespace DSYS.Tests
             using var g = new TestGame();
             var px = g.Frames(2);
 
-            Assert.Equal(Window, g.GraphicsDevice.Viewport.Bounds);
+            Assert.Equal(WindowArea, g.GraphicsDevice.Viewport.Bounds);
             Assert.Equal(Backgrounds[0], px[5 * 800 + 5]);
             Assert.Equal(g.Tint("ButtonDefault"), px[310 * 800 + 330]);
             Assert.InRange(Width(TestGame.Span(px, TitleArea)), 340, 351);
@@ -159,7 +159,7 @@ namespace DSYS.Tests
             Assert.Null(g.Enemy());
 
             float word = g.Content.Load<SpriteFont>("RalewaySmall").MeasureString("FROM BEHIND").X;
-            Assert.InRange(Width(TestGame.Span(g.Frames(0), Window, g.Frames(25))), word - 6, word);
+            Assert.InRange(Width(TestGame.Span(g.Frames(0), WindowArea, g.Frames(25))), word - 6, word);
             g.Die();
             Assert.Equal("165", File.ReadAllText(g.HighscoreFile).Trim());
         }

@@ -111,7 +111,7 @@ namespace DSYS.Tests
             {
                 g.AddBullet(g.Enemy().Value.ToVector2(), Vector2.Zero, true);
                 var kill = g.Frames(2);
-                Assert.InRange(Width(Span(kill, Window, g.Frames(25))), font.MeasureString(word).X - 6, font.MeasureString(word).X);
+                Assert.InRange(Width(Span(kill, WindowArea, g.Frames(25))), font.MeasureString(word).X - 6, font.MeasureString(word).X);
             }
             // 110 points a kill (10 for the hit, 100 for the kill), × 1.0 and then × 1.1 within the salvo.
             g.Die();

@@ -158,7 +158,7 @@ namespace DSYS.Tests
         /// <summary>Text: light and grey, unlike the sprites and bullets.</summary>
         static bool Lit(Color c) => Math.Min(c.R, Math.Min(c.G, c.B)) > 120 && Math.Max(c.R, Math.Max(c.G, c.B)) - Math.Min(c.R, Math.Min(c.G, c.B)) < 60;
 
-        public static readonly Rectangle Window = new Rectangle(0, 0, 800, 480);
+        public static readonly Rectangle WindowArea = new Rectangle(0, 0, 800, 480);
 
         public static int Width((int Left, int Right) span) => span.Right - span.Left + 1;
 
