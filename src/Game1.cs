@@ -119,7 +119,7 @@ namespace DSYS
             IsMouseVisible = true;
 
             highscoreFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "DSYS", "highscore.txt");
-            System.IO.Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "DSYS"));
+            Directory.CreateDirectory(Path.GetDirectoryName(highscoreFile));
 
             ReadHighscore();
 
